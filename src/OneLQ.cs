@@ -111,6 +111,10 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
             switch (LQ.Tybe)
             {
                 case 1:
+                    if (StaticNums.needNum == 1 ? StaticNums.is_o : StaticNums.needNum == 2 ? StaticNums.is_t : StaticNums.is_e)
+                    {
+                        break;
+                    }
                     switch (StaticNums.needNum)
                     {
                         case 1:
