@@ -127,6 +127,7 @@ public static class Scene
         catch (Exception e)
         {
             Console.WriteLine(e);
+            answer = null;
         }
         Engine.Frame();
         return answer;
