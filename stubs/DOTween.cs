@@ -8,7 +8,6 @@ namespace DG.Tweening
 {
     public enum Ease
     {
-        Linear,
         InCubic
     }
 

@@ -20,7 +20,7 @@ namespace UnityEngine
         private static List<(float due, MonoBehaviour target, string method)> timers = new List<(float, MonoBehaviour, string)>();
         private static long frame;
 
-        public static float time
+        private static float time
         {
             get { return frame * step; }
         }
