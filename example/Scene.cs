@@ -199,6 +199,12 @@ public static class Scene
         return item == null ? "-" : Sprite(item.transform.GetChild(0)) + "/" + Sprite(item.transform.GetChild(1));
     }
 
+    // Each slot's item, from slot 1 to 12
+    public static string[] Slots()
+    {
+        return Enumerable.Range(1, 12).Select(Item).ToArray();
+    }
+
     private static string Sprite(Component component)
     {
         return component.GetComponent<Image>().sprite?.name;
@@ -216,7 +222,7 @@ public static class Scene
             screen.Append("\ninfo: " + Main.info.text + "  imgIn: " + Sprite(Main.imgIn) + "  mImage: " + Sprite(Main.mImage));
             screen.Append("\nrings: " + string.Join(" ", new[] { Main.rec1, Main.rec2, Main.rec3 }.Select(r => r.localScale.x.ToString("0.##", CultureInfo.InvariantCulture))));
             screen.Append("\nleijie: " + Main.leijie.activeSelf + "  zaozi: " + Main.zaozi.activeSelf + "  ShuoMing: " + Main.ShuoMing.activeSelf);
-            screen.Append("\nslots:" + string.Concat(Enumerable.Range(1, 12).Select(i => " " + i + ":" + Item(i))));
+            screen.Append("\nslots:" + string.Concat(Slots().Select((item, i) => " " + (i + 1) + ":" + item)));
         }
         return screen.ToString();
     }

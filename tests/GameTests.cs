@@ -26,15 +26,10 @@ public class GameTests
         }
     }
 
-    private static string[] Slots()
-    {
-        return Enumerable.Range(1, 12).Select(Scene.Item).ToArray();
-    }
-
     // Two slots that hold the same item, one that fits
     private static (int, int) Pair(Func<string, bool> fits)
     {
-        var slots = Slots();
+        var slots = Scene.Slots();
         for (int a = 0; a < 12; a++)
         {
             for (int b = a + 1; b < 12; b++)
@@ -110,11 +105,11 @@ public class GameTests
         Scene.Drag(a, b);
         Assert.Equal("-", Scene.Item(a));
         Assert.Equal(type + "/02", Scene.Item(b));
-        var before = Slots();
+        var before = Scene.Slots();
         var other = Array.FindIndex(before, item => item != "-" && item != before[b - 1]) + 1;
         Scene.Drag(other, b);
         Scene.Drag(other, a);
-        Assert.Equal(before, Slots());
+        Assert.Equal(before, Scene.Slots());
     }
 
     [Fact]
@@ -144,11 +139,11 @@ public class GameTests
         Assert.False(Scene.Main.leijie.activeSelf);
         Assert.All(new[] { Scene.Main.rec1, Scene.Main.rec2, Scene.Main.rec3 }, ring => Assert.Equal(0, ring.localScale.x));
         PlayToLevelUp();
-        Assert.Contains(Slots(), item => item.StartsWith("盾"));
+        Assert.Contains(Scene.Slots(), item => item.StartsWith("盾"));
         FinishLevelUp();
         Assert.Equal("金丹", Scene.Main.info.text);
         Assert.True(Scene.Main.leijie.activeSelf);
-        Assert.DoesNotContain(Slots(), item => item.StartsWith("盾"));
+        Assert.DoesNotContain(Scene.Slots(), item => item.StartsWith("盾"));
     }
 
     [Fact]
@@ -156,7 +151,7 @@ public class GameTests
     {
         Start(5);
         Scene.Do("click Btn_San");
-        Assert.All(Slots(), item => Assert.Equal("-", item));
+        Assert.All(Scene.Slots(), item => Assert.Equal("-", item));
         Assert.Equal("练气", Scene.Main.info.text);
         StaticNums.Lv_up = 3;
         Scene.Do("click Btn_San");
@@ -225,7 +220,7 @@ public class GameTests
         Start(0);
         StaticNums.Lv_up = 6;
         Start(12);
-        Assert.All(Slots(), item => Assert.InRange(int.Parse(item.Split('/')[1]), 2, 6));
+        Assert.All(Scene.Slots(), item => Assert.InRange(int.Parse(item.Split('/')[1]), 2, 6));
     }
 
     [Fact]
@@ -244,10 +239,10 @@ public class GameTests
                 {
                     continue;
                 }
-                var expected = Slots();
+                var expected = Scene.Slots();
                 var item = expected[a - 1];
                 Scene.Drag(a, b);
-                var now = Slots();
+                var now = Scene.Slots();
                 expected[a - 1] = type == "魔" && now[a - 1] == item ? item : "-";
                 expected[b - 1] = type + "/" + (int.Parse(item.Split('/')[1]) + 1).ToString("00");
                 blacks += expected[a - 1] == item ? 1 : 0;
