@@ -101,7 +101,7 @@ namespace UnityEngine.EventSystems
             {
                 foreach (var behaviour in gameObject.components.OfType<MonoBehaviour>().ToArray())
                 {
-                    behaviour.GetType().GetMethod(entry.callback, Type.EmptyTypes)?.Invoke(behaviour, null);
+                    Engine.Call(behaviour, entry.callback);
                 }
             }
         }
