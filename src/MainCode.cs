@@ -283,7 +283,7 @@ public class MainCode : MonoBehaviour
                         },
                         onelq = LQlist[i].onelq,
                     };
-                    Destroy(LQlist[i].onelq.gameObject);
+                    LQlist[i].onelq.gameObject.SetActive(false);
 
                 }
             }

@@ -109,6 +109,10 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
+            if (obj.destroyed)
+            {
+                return;
+            }
             if (obj is GameObject gameObject)
             {
                 gameObject.transform.SetParent(null);
@@ -116,15 +120,32 @@ namespace UnityEngine
             }
             else if (obj is Component component)
             {
-                component.destroyed = true;
                 component.gameObject.components.Remove(component);
+                component.destroyed = true;
             }
         }
     }
 
     public class Component : Object
     {
-        public GameObject gameObject;
+        private GameObject owner;
+
+        // As in the engine, a destroyed component no longer reaches its object
+        public GameObject gameObject
+        {
+            get
+            {
+                if (destroyed)
+                {
+                    throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+                }
+                return owner;
+            }
+            internal set
+            {
+                owner = value;
+            }
+        }
 
         public Transform transform
         {
@@ -419,6 +440,13 @@ namespace UnityEngine
         public static int Range(int min, int max)
         {
             return min >= max ? min : random.Next(min, max);
+        }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
         }
     }
 

@@ -144,6 +144,9 @@ public class GameTests
         Assert.Equal("金丹", Scene.Main.info.text);
         Assert.True(Scene.Main.leijie.activeSelf);
         Assert.DoesNotContain(Scene.Slots(), item => item.StartsWith("盾"));
+        Scene.Do("click Btn_San");
+        Assert.All(Scene.Slots(), item => Assert.Equal("-", item));
+        Assert.DoesNotContain("Exception", output.ToString());
     }
 
     [Fact]
