@@ -294,6 +294,10 @@ public class MainCode : MonoBehaviour
         speed = 1;
 
         StaticNums.Lv_up++;
+        if (StaticNums.Lv_up > Data.Length)
+        {
+            StaticNums.Lv_up = Data.Length;
+        }
         rec1.localScale = Vector3.zero;
         rec2.localScale = Vector3.zero;
         rec3.localScale = Vector3.zero;

@@ -146,6 +146,11 @@ public class GameTests
         Assert.DoesNotContain(Scene.Slots(), item => item.StartsWith("盾"));
         Scene.Do("click Btn_San");
         Assert.All(Scene.Slots(), item => Assert.Equal("-", item));
+        PlayToLevelUp();
+        StaticNums.Lv_up = 9;
+        FinishLevelUp();
+        Assert.Equal("渡劫", Scene.Main.info.text);
+        Scene.Do("click Base_Btn");
         Assert.DoesNotContain("Exception", output.ToString());
     }
 
