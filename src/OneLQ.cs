@@ -10,8 +10,8 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
     private int LQlv;
     private int LQindex;
     private RectTransform cav;
-    private float oldPosX;
-    private float oldPosY;
+    private float screenToCanvasX;
+    private float screenToCanvasY;
     private GameObject objj;
     private GameObject objIn;
     private GameObject objNum;
@@ -26,7 +26,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
     private Image mImage;
     private Image ImgIn;
     private Image ImgNum;
-    private Vector3 mPos;
+    private Vector3 mScale;
     private object[] mPics;
     private Vector3 newV;
 
@@ -35,7 +35,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
         mImage = gameObject.GetComponent<Image>();
         m_rt = GameObject.Find("BackLayer").GetComponent<RectTransform>();
         rect = transform.GetComponent<RectTransform>();
-        mPos = rect.localScale;
+        mScale = rect.localScale;
 
         objIn = transform.GetChild(0).gameObject;
         rectPic = transform.GetChild(2).GetComponent<RectTransform>();
@@ -45,8 +45,8 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
         rectNum = objNum.GetComponent<RectTransform>();
         ImgNum = objNum.GetComponent<Image>();
         cav = GameObject.Find("Canvas").GetComponent<RectTransform>();
-        oldPosX = cav.sizeDelta.x / Screen.width;
-        oldPosY = cav.sizeDelta.y / Screen.height;
+        screenToCanvasX = cav.sizeDelta.x / Screen.width;
+        screenToCanvasY = cav.sizeDelta.y / Screen.height;
     }
     // Start is called before the first frame update
     void Start()
@@ -194,8 +194,8 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
         objj.layer = 9;
         Destroy(objj.GetComponent<EventTrigger>());
         newV = Input.mousePosition;
-        newV.x = newV.x * oldPosX;
-        newV.y = newV.y * oldPosY;
+        newV.x = newV.x * screenToCanvasX;
+        newV.y = newV.y * screenToCanvasY;
         offect = newV;
         rect.localScale = Vector3.zero;
         objj.transform.GetComponent<RectTransform>().localPosition = rect.localPosition;
@@ -209,8 +209,8 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
         if (objj != null)
         {
             newV = Input.mousePosition;
-            newV.x = newV.x * oldPosX;
-            newV.y = newV.y * oldPosY;
+            newV.x = newV.x * screenToCanvasX;
+            newV.y = newV.y * screenToCanvasY;
             objj.transform.GetComponent<RectTransform>().localPosition = newV - offect + rect.localPosition;
         }
     }
@@ -227,7 +227,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
     }
     private void ShanChu()
     {
-        rect.localScale = mPos;
+        rect.localScale = mScale;
         if (objj != null)
         {
             Destroy(objj.gameObject);
