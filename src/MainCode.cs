@@ -271,13 +271,13 @@ public class MainCode : MonoBehaviour
             for (int i = 0; i < LQlist.Count; i++)
             {
 
-                if (LQlist[i].anima.Tybe == 2)
+                if (LQlist[i].anima.Type == 2)
                 {
                     LQlist[i] = new AniAndCode
                     {
                         anima = new Anima()
                         {
-                            Tybe = UnityEngine.Random.Range(1, 4),
+                            Type = UnityEngine.Random.Range(1, 4),
                             Lv = 0,
                             Index = i,
                         },
@@ -318,7 +318,7 @@ public class MainCode : MonoBehaviour
         {
             if (LQlist[i].anima.Lv - 1 == StaticNums.Lv_up)
             {
-                switch (LQlist[i].anima.Tybe)
+                switch (LQlist[i].anima.Type)
                 {
                     case 1:
                         PicUse = Pic1;
@@ -360,7 +360,7 @@ public class MainCode : MonoBehaviour
                         {
                             anima = new Anima()
                             {
-                                Tybe = 3,
+                                Type = 3,
                                 Lv = Lv - 1,
                                 Index = i,
                             },
@@ -442,7 +442,7 @@ public class MainCode : MonoBehaviour
                     {
                         anima = new Anima()
                         {
-                            Tybe = UnityEngine.Random.Range(1, 4),
+                            Type = UnityEngine.Random.Range(1, 4),
                             Lv = Rand() + 1,
                             Index = i,
                         },
@@ -463,7 +463,7 @@ public class MainCode : MonoBehaviour
             {
                 anima = new Anima()
                 {
-                    Tybe = UnityEngine.Random.Range(1, 4),
+                    Type = UnityEngine.Random.Range(1, 4),
                     Lv = Rand() + 1,
                     Index = LQlist.Count,
                 },
@@ -552,7 +552,7 @@ public class MainCode : MonoBehaviour
     {
         aac.onelq.GetComponent<RectTransform>()
             .localPosition = Poss[index];
-        switch (aac.anima.Tybe)
+        switch (aac.anima.Type)
         {
             case 1:
                 PicUse = Pic1;
@@ -574,7 +574,7 @@ public class MainCode : MonoBehaviour
         show();
         aniac = LQlist[ani.Index];
         aniac.anima = ani;
-        switch (ani.Tybe)
+        switch (ani.Type)
         {
             case 1:
                 PicUse = Pic1;

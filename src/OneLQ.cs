@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     public Text myText;
-    private int LQtybe;
+    private int LQtype;
     private int LQlv;
     private int LQindex;
     private RectTransform cav;
@@ -67,7 +67,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
 
     private void RefAnimaShow()
     {
-        if (anima.Tybe == 0)//没有东西
+        if (anima.Type == 0)//没有东西
         {
 
             gameObject.SetActive(false);
@@ -78,7 +78,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
             gameObject.SetActive(true);
 
         }
-        switch (anima.Tybe)
+        switch (anima.Type)
         {
             case 1:
                 myText.text = "LV:"+anima.Lv;
@@ -108,7 +108,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
         int num = 0;
         if (LQ.Lv - 1 == StaticNums.Lv_up)
         {
-            switch (LQ.Tybe)
+            switch (LQ.Type)
             {
                 case 1:
                     if (StaticNums.needNum == 1 ? StaticNums.is_o : StaticNums.needNum == 2 ? StaticNums.is_t : StaticNums.is_e)
@@ -186,7 +186,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
     #region 拖拽
     public void OnBeginDrag(PointerEventData eventData)
     {
-        StaticNums.SetLQ(LQtybe, LQlv);
+        StaticNums.SetLQ(LQtype, LQlv);
         StaticNums.StaAnima = this.anima;
         RectTransformUtility.ScreenPointToWorldPointInRectangle(rect, eventData.position, eventData.pressEventCamera, out offect);
         objj = Instantiate(transform.gameObject, m_rt);
@@ -241,15 +241,15 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
 
 
 
-        if (StaticNums.isTouch && mAnima.Index != anima.Index && mAnima.Tybe == anima.Tybe && mAnima.Lv == anima.Lv)
+        if (StaticNums.isTouch && mAnima.Index != anima.Index && mAnima.Type == anima.Type && mAnima.Lv == anima.Lv)
         {
 
 
 
             anima.Lv = 0;
-            anima.Tybe = 0;
+            anima.Type = 0;
             BaseManager<EventManager>.Instance().Broad(Enum_Key.RefAnima, anima);
-            if (mAnima.Tybe == 3)
+            if (mAnima.Type == 3)
             {
                 StaticNums.isBlack = true;
 
@@ -266,7 +266,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
     {
 
         anima.Lv = 0;
-        anima.Tybe = 0;
+        anima.Type = 0;
         BaseManager<EventManager>.Instance().Broad(Enum_Key.RefAnima, anima);
         RefAnimaShow();
     }

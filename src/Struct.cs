@@ -35,7 +35,7 @@ public class StaticNums
     public static int PlyaerExp; //玩家经验
     public static int LQnum;//初始动画
                               
-    public static int Tybe;//当前放置动画类型
+    public static int Type;//当前放置动画类型
     public static int Lv;//当前放置动画等级
 
     public static bool isTouch;
@@ -47,9 +47,9 @@ public class StaticNums
 
   
 
-    public static void SetLQ(int tybe, int lv)
+    public static void SetLQ(int type, int lv)
     {
-        Tybe = tybe;
+        Type = type;
         Lv = lv;
     }
 
@@ -108,7 +108,7 @@ public struct AniAndCode
 public struct Anima
 {
     public int Index;//btn 按钮 id
-    public int Tybe;//动画类型
+    public int Type;//动画类型
     public int Lv;//动画等级
     
 }
