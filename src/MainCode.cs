@@ -174,8 +174,8 @@ public class MainCode : MonoBehaviour
         StaticNums.is_e = false;
         StaticNums.is_o = false;
         StaticNums.is_t = false;
-        StaticNums.PlyaerLV = 1;
-        StaticNums.PlyaerExp = 0;
+        StaticNums.PlayerLV = 1;
+        StaticNums.PlayerExp = 0;
 
         show();
 
@@ -201,7 +201,7 @@ public class MainCode : MonoBehaviour
         Base_Btn = transform.Find("Base_Btn").GetComponent<Button>();
         Base_Btn.onClick.AddListener(() =>
         {
-            CrcreatedLQ();
+            CreateLQ();
         });
 
     }
@@ -428,7 +428,7 @@ public class MainCode : MonoBehaviour
     /// <summary>
     /// 3.生成新炊具
     /// </summary>
-    private void CrcreatedLQ()
+    private void CreateLQ()
     {
 
         if (LQlist.Count >= 12)

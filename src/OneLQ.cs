@@ -16,7 +16,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
     private GameObject objIn;
     private GameObject objNum;
     private RectTransform m_rt;
-    private Vector3 offect;
+    private Vector3 offset;
     private RectTransform rect;
     private RectTransform rectIn;
     private RectTransform rectNum;
@@ -188,7 +188,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
     {
         StaticNums.SetLQ(LQtype, LQlv);
         StaticNums.StaAnima = this.anima;
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(rect, eventData.position, eventData.pressEventCamera, out offect);
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(rect, eventData.position, eventData.pressEventCamera, out offset);
         objj = Instantiate(transform.gameObject, m_rt);
         objj.GetComponent<Image>().raycastTarget = false;
         objj.layer = 9;
@@ -196,7 +196,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
         newV = Input.mousePosition;
         newV.x = newV.x * screenToCanvasX;
         newV.y = newV.y * screenToCanvasY;
-        offect = newV;
+        offset = newV;
         rect.localScale = Vector3.zero;
         objj.transform.GetComponent<RectTransform>().localPosition = rect.localPosition;
     }
@@ -211,7 +211,7 @@ public class OneLQ : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
             newV = Input.mousePosition;
             newV.x = newV.x * screenToCanvasX;
             newV.y = newV.y * screenToCanvasY;
-            objj.transform.GetComponent<RectTransform>().localPosition = newV - offect + rect.localPosition;
+            objj.transform.GetComponent<RectTransform>().localPosition = newV - offset + rect.localPosition;
         }
     }
 

@@ -31,8 +31,8 @@ public class StaticNums
     public static bool is_t;
     public static bool is_e;
 
-    public static int PlyaerLV; //玩家等级
-    public static int PlyaerExp; //玩家经验
+    public static int PlayerLV; //玩家等级
+    public static int PlayerExp; //玩家经验
     public static int LQnum;//初始动画
                               
     public static int Type;//当前放置动画类型
