@@ -20,9 +20,7 @@ public class JsonToUnity: MonoBehaviour
             return;
         }
 
-        var temp = info.ReadToEnd();
-        var temp1 = FromJson<xx_lvs>(temp)._Lvs;
-        print(temp1[1].name);
+        print(FromJson<xx_lvs>(info.ReadToEnd())._Lvs[1].name);
     }
     private T FromJson<T>(string json)
     {

@@ -569,7 +569,6 @@ public class MainCode : MonoBehaviour
     //放置或 刷新动画列表
     private void ChangeLQlist(object lq)
     {
-        ani = new Anima();
         ani = (Anima)lq;
         show();
         aniac = LQlist[ani.Index];
