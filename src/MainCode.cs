@@ -121,7 +121,7 @@ public class MainCode : MonoBehaviour
 
 
 
-    //1.刷新列表 获取缺失物体  熔炉
+    //刷新列表 获取缺失物体  熔炉
     private void RefList()
     {
         list.Clear();
@@ -165,7 +165,7 @@ public class MainCode : MonoBehaviour
 
 
 
-    //2.初始化游戏
+    //初始化游戏
     private void init()
     {
         StaticNums.Lv_up = 1;
@@ -426,7 +426,7 @@ public class MainCode : MonoBehaviour
 
 
     /// <summary>
-    /// 3.生成新炊具
+    /// 生成新炊具
     /// </summary>
     private void CreateLQ()
     {
@@ -544,7 +544,7 @@ public class MainCode : MonoBehaviour
     }
 
     /// <summary>
-    /// 4.放入执行动画列表
+    /// 放入执行动画列表
     /// </summary>
     /// <param name="aac"></param>
     /// <param name="index"></param>
